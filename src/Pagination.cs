@@ -365,6 +365,12 @@ namespace Interval.CZ.Web.UI.WebControls
 
                 if (ViewState["VirtualItemCount"] != null)
                     _virtualItemCount = (int)ViewState["VirtualItemCount"];
+
+                if (ViewState["PageSize"] != null)
+                    _pageSize = (int)ViewState["PageSize"];
+
+                if (ViewState["PageButtonCount"] != null)
+                    _pageButtonCount = (int)ViewState["PageButtonCount"];
             }
         }
 
