@@ -295,6 +295,8 @@ namespace Interval.CZ.Web.UI.WebControls
             set
             {
                 _numericRepeatDirection = value;
+                rblNumeric.RepeatDirection = value == PaginationNumericRepeatDirection.Vertical
+                    ? RepeatDirection.Vertical : RepeatDirection.Horizontal;
             }
         }
 

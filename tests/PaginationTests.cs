@@ -92,6 +92,15 @@ namespace Interval.CZ.Web.UI.WebControls.Tests
         }
 
         [Fact]
+        public async Task VerticalListBreaksBetweenNumbersHorizontalDoesNot()
+        {
+            await _open("/tests/");
+
+            Assert.Equal(2, Regex.Matches(_part("numeric"), "</label><br />").Count);
+            Assert.DoesNotContain("<br", _part("texts"));
+        }
+
+        [Fact]
         public async Task TextsToolTipsAndCssClassesReachTheMarkup()
         {
             await _open("/tests/");
