@@ -9,11 +9,11 @@ log=$(mktemp)
 
 "$here/../start.sh" > "$log" 2>&1 &
 host=$!
-trap 'kill $host; wait $host; rm -f "$log"' EXIT
+trap 'rm -f "$log"; kill $host 2> /dev/null && wait $host' EXIT
 
-for try in $(seq 120); do
+for try in $(seq 300); do
     curl -sf "${PAGINATION_URL}tests/" > /dev/null && curl -sf "$PAGINATION_URL" > /dev/null && break
-    if ! kill -0 $host 2> /dev/null || [ "$try" = 120 ]; then
+    if ! kill -0 $host 2> /dev/null || [ "$try" = 300 ]; then
         cat "$log"
         exit 1
     fi
