@@ -434,13 +434,17 @@ namespace Interval.CZ.Web.UI.WebControls
                 {
                     // Clamps an index that is past the last page, for example after
                     // VirtualItemCount shrank, so the numeric list below can select an item that
-                    // exists.
+                    // exists and the next postback starts from it.
                     _selectedPageIndex = _pageCount - 1;
+                    ViewState["SelectedPageIndex"] = _selectedPageIndex;
                     btnNext.Enabled = false;
                 }
             }
             else
             {
+                // With no items the only page left is the first.
+                _selectedPageIndex = 0;
+                ViewState["SelectedPageIndex"] = _selectedPageIndex;
                 btnPrev.Enabled = false;
                 btnNext.Enabled = false;
             }
@@ -543,6 +547,7 @@ namespace Interval.CZ.Web.UI.WebControls
         protected override void OnInit(EventArgs e)
         {
             this.Load += new System.EventHandler(Page_Load);
+            base.OnInit(e);
         }
     }
 

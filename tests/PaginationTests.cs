@@ -121,6 +121,12 @@ namespace Interval.CZ.Web.UI.WebControls.Tests
 
             await _post(_button("code", "Next"), "Next");
             Assert.Equal("… [3] 4 …", _list("code"));
+
+            // Fewer items leave the selected page past the last one; Prev moves from the last page.
+            await _post("setItems", "Set items", ("items", "20"));
+            Assert.Equal("1 [2]", _list("code"));
+            await _post(_button("code", "Prev"), "Prev");
+            Assert.Equal("[1] 2", _list("code"));
         }
 
         [Fact]
@@ -146,6 +152,11 @@ namespace Interval.CZ.Web.UI.WebControls.Tests
             Assert.True(_disabled("none", "Next"));
             Assert.Equal("[1]", _list("none"));
             Assert.Contains("disabled=\"disabled\" value=\"0\" checked=\"checked\"", _part("empty"));
+
+            // The items run out while a later group is shown.
+            await _post(_button("code", "Next"), "Next");
+            await _post("setItems", "Set items", ("items", "0"));
+            Assert.Equal("[1]", _list("code"));
         }
 
 

@@ -9,6 +9,11 @@
             code.PageButtonCount = 2;
         }
     }
+
+    void setItems_Click(object sender, EventArgs e)
+    {
+        code.VirtualItemCount = int.Parse(items.Text);
+    }
 </script>
 <!DOCTYPE html>
 <html>
@@ -29,6 +34,8 @@
             GoToPageText="Jump" GoToPageToolTip="Jump to the chosen page" NumericPagesToolTip="Pages"
             ButtonCssClass="pager-buttons" RadioButtonCssClass="pager-pages" /></div>
         <div id="code"><cz:Pagination ID="code" runat="server" SelectedPageIndex="1" /></div>
+        <asp:TextBox ID="items" runat="server" />
+        <asp:Button ID="setItems" runat="server" Text="Set items" CausesValidation="false" OnClick="setItems_Click" />
     </form>
 </body>
 </html>
