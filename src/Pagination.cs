@@ -435,16 +435,14 @@ namespace Interval.CZ.Web.UI.WebControls
                     // Clamps an index that is past the last page, for example after
                     // VirtualItemCount shrank, so the numeric list below can select an item that
                     // exists and the next postback starts from it.
-                    _selectedPageIndex = _pageCount - 1;
-                    ViewState["SelectedPageIndex"] = _selectedPageIndex;
+                    SelectedPageIndex = _pageCount - 1;
                     btnNext.Enabled = false;
                 }
             }
             else
             {
                 // With no items the only page left is the first.
-                _selectedPageIndex = 0;
-                ViewState["SelectedPageIndex"] = _selectedPageIndex;
+                SelectedPageIndex = 0;
                 btnPrev.Enabled = false;
                 btnNext.Enabled = false;
             }
